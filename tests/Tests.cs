@@ -18,6 +18,7 @@ namespace Tests
             var output = new StringWriter();
             Console.SetOut(output);
             Console.SetIn(new StringReader(string.Empty));
+            Environment.ExitCode = 0;
             try
             {
                 program.EntryPoint.Invoke(null, new object[] { args });
@@ -110,9 +111,12 @@ namespace Tests
 
             var missing = Path.Combine(_dir, "missing.html");
             var next = Write("next.html", History);
-            var output = Run(DocHelper, "1.0.1", "1.0.2", missing, next);
+            var output = Run(DocHelper, "1.0.1", "1.0.2", missing, _dir, next);
             Assert.Contains("(" + missing + ")", output);
+            Assert.Contains("(" + _dir + ")", output);
             Assert.Contains("1.0.2", File.ReadAllText(next));
+            Assert.DoesNotContain("successful", output);
+            Assert.Equal(1, Environment.ExitCode);
 
             output = Run(DocHelper, "1.0.1", "1.0.2");
             Assert.Contains("USAGE: CurrentVersionNo, NewVersionNo, TargetPath1", output);

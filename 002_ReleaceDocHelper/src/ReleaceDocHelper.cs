@@ -70,7 +70,7 @@ namespace ReleaceDocHelper
 					}
 				}
 			}
-			catch(IOException e)
+			catch(Exception e) when (e is IOException || e is UnauthorizedAccessException)
 			{
 				Console.WriteLine(
 					"編集対象のファイル({0})を読み込み中にエラーが発生しました。\nexception = [{1}], message = [{2}], stackTrace = [{3}]",
@@ -78,6 +78,7 @@ namespace ReleaceDocHelper
 					e.GetType().Name,
 					e.Message,
 					e.StackTrace);
+				Environment.ExitCode = 1;
 				return;
 			}
 
@@ -93,7 +94,7 @@ namespace ReleaceDocHelper
 				}
 
 			}
-			catch(IOException e)
+			catch(Exception e) when (e is IOException || e is UnauthorizedAccessException)
 			{
 				Console.WriteLine(
 					"編集したファイル({0})を書き込み中にエラーが発生しました。\nexception = [{1}], message = [{2}], stackTrace = [{3}]",
@@ -101,6 +102,7 @@ namespace ReleaceDocHelper
 					e.GetType().Name,
 					e.Message,
 					e.StackTrace);
+				Environment.ExitCode = 1;
 			}
 		}
 
@@ -133,9 +135,11 @@ namespace ReleaceDocHelper
 				var newVersionEditor = new NewVersionInserter(currentVersonNo, newVersionNo, targetPath);
 				newVersionEditor.InsertNewVersionNo(targetPath);
 			}
-			// This prints even when a file failed to read or write, since those errors are only
-			// reported to the console.
-			Console.WriteLine("Inserting new version no is successful.");
+			// A file that failed to read or write has set a failing exit code, so success is not reported.
+			if(Environment.ExitCode == 0)
+			{
+				Console.WriteLine("Inserting new version no is successful.");
+			}
 		}
 	}
 }
