@@ -59,8 +59,7 @@ namespace ReleaceDocHelper
 							// Every line containing the current version gets a new-version copy
 							// above it, not only the first match. The original line is still kept
 							// by the append below.
-							var copiedLine = string.Copy(line);
-							var newVersionLine = copiedLine.Replace(this.CurrentVersionNo, this.NewVersionNo);
+							var newVersionLine = line.Replace(this.CurrentVersionNo, this.NewVersionNo);
 							// Every date matching the pattern on the copied line becomes today,
 							// for example 2015/03/09 turns into the current yyyy/MM/dd.
 							var newestLine = _regReleaceDate.Replace(newVersionLine, DateTime.Now.ToString("yyyy/MM/dd"));
