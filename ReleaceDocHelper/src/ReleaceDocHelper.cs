@@ -124,14 +124,14 @@ namespace ReleaceDocHelper
 			}
 
 
-			var currentVersonNo = args[CURRENT_VERSION_NO];
+			var currentVersionNo = args[CURRENT_VERSION_NO];
 			var newVersionNo = args[NEW_VERSION_NO];
 
 			for(int i = TARGET_FILE; i < args.Length; i++)
 			{
 				var targetPath = args[i];
 				Console.WriteLine("target = {0}", targetPath);
-				var newVersionEditor = new NewVersionInserter(currentVersonNo, newVersionNo, targetPath);
+				var newVersionEditor = new NewVersionInserter(currentVersionNo, newVersionNo, targetPath);
 				newVersionEditor.InsertNewVersionNo(targetPath);
 			}
 			// A file that failed to read or write has set a failing exit code, so success is not reported.
