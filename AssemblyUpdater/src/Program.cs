@@ -12,7 +12,7 @@ namespace AssemblyUpdater
         {
             // All three arguments are required, so two or fewer print usage; extra arguments are
             // ignored.
-            if (args.Length <= 2)
+            if (args.Length <= NEW_VERSION_NO)
             {
                 Console.WriteLine("USAGE: targetPath, currentVersionNo, newVersionNo");
                 // Waits for Enter so the usage text stays visible when started outside a console.

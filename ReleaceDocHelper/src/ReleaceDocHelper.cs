@@ -117,7 +117,7 @@ namespace ReleaceDocHelper
 		{
 			// At least three arguments are needed: current version, new version, and one or more
 			// target paths.
-			if(args.Length <= 2)
+			if(args.Length <= TARGET_FILE)
 			{
 				Console.WriteLine("USAGE: CurrentVersionNo, NewVersionNo, TargetPath1, TargetPath2,....");
 				return;
